@@ -215,7 +215,7 @@ public class BattleScene : MonoBehaviour
             if (Mathf.Abs(oldtran.position.z - newTran.position.z) <= 0.1)
             {
 
-                newTran.GetComponent<Brick>().PerfeceEffect();
+                PerfeceEffect(newTran);
                 if (!bisPer)
                 {
                     this.player.AddCoinCount(2);

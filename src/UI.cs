@@ -510,8 +510,9 @@ public class UI : MonoBehaviour {
                 int idx = int.Parse(item.name.Split('_')[1]);
                 Stencil _item = _instData.listStencil[_idItem];
                 _Audioinstance.Play("music_btn01");
-                // This only records which item the next completed rewarded ad will credit.
+                // Records which item the rewarded ad credits, then shows the ad.
                 idItem = _item.id;
+                GameLogic.GetInstance().ShowAds(Ads.AdsType.rewardVideo);
             });
             #endregion
 
