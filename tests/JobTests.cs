@@ -1,0 +1,189 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// One short test a job of shared/JOBS.md, through the host.
+public class JobTests : Play
+{
+    const string Row = "Canvas/ui_store/ScrollView/Content/";
+
+    [Fact]
+    public void Job01_LogoSplash()
+    {
+        Run("wait 0.5");
+        var logo = Go("Canvas/Logo/logo");
+        Assert.InRange(logo.transform.localScale.x, 1.05f, 1.15f);
+        Assert.InRange(logo.GetComponent<Image>().color.a, 0.7f, 0.8f);
+        Run("wait 0.6");
+        Assert.False(Shown("Canvas/Logo"));
+        Assert.Equal(1.2f, logo.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void Job02_StartScreen()
+    {
+        Run("wait 0.1");
+        Assert.Equal("Best: 0", Text("Canvas/ui_begin/best"));
+        Assert.Equal("btn_start_en", Go("Canvas/ui_begin/btn_begin").GetComponent<Button>().spriteState.pressedSprite.name);
+        Assert.Equal("btn_restart_en", Go("Canvas/ui_battle/ui_fail/btn_restart").GetComponent<Button>().spriteState.pressedSprite.name);
+        Assert.False(Shown("Canvas/ui_begin/Gift"));
+        Assert.True(Ads.ShowAds(Ads.AdsType.interstitial));
+        Assert.True(Ads.ShowAds(Ads.AdsType.rewardVideo));
+        Assert.Equal("YOUR_ADMOB_ANDROID_APP_ID", GoogleMobileAds.Api.MobileAds.AppId);
+    }
+
+    [Fact]
+    public void Job03_StartRun()
+    {
+        PlayerPrefs.SetInt("best", 3);
+        PlayerPrefs.SetInt("num_3", 1);
+        StartRun();
+        Assert.True(Shown("Canvas/ui_battle"));
+        Assert.False(Shown("Canvas/ui_begin"));
+        Assert.Equal("0", Text("Canvas/ui_battle/score"));
+        Assert.Equal("Best: 3", Text("Canvas/ui_battle/best_line/Text"));
+        Assert.Equal(0, PlayerPrefs.GetInt("num_3"));
+        Assert.True(Battle.BisDefense);
+        Assert.Matches("playing=music_bg0[234] \\(loop\\)", Host.Show("AudioManage"));
+        Run("wait 1.4");
+        Assert.Null(Battle.nowBrick);
+        Run("wait 0.2");
+        Assert.NotNull(Battle.nowBrick);
+        Assert.Equal(0f, Battle.nowBrick.transform.position.y);
+    }
+
+    [Fact]
+    public void Job04_JumpAndLand()
+    {
+        StartRun();
+        JumpOnto();
+        var first = Go("BattleScene/list_brick").transform.GetChild(0);
+        Assert.NotEqual(0f, first.position.x);
+        Assert.Equal(Brick.BrickState.stop, first.GetComponent<Brick>().brickState);
+        Assert.Equal("1", Text("Canvas/ui_battle/score"));
+        Assert.Equal(1f, Player.transform.position.y, 3);
+        Assert.Equal(5f, Camera.main.transform.position.y, 3);
+        JumpOnto(0.3f);
+        JumpOnto(0.3f);
+        Assert.Equal("3", Text("Canvas/ui_battle/score"));
+        Assert.Equal(3f, Player.transform.position.y, 3);
+        Assert.Equal(3, PlayerPrefs.GetInt("best"));
+        Assert.Equal(4, PlayerPrefs.GetInt("coin"));
+        Assert.Equal("+2", Player.transform.Find("fx_coin(Clone)/num_coin").GetComponent<TextMesh>().text);
+    }
+
+    void WaitForHit()
+    {
+        for (int i = 0; i < 400 && !Player.BisDead && !Player.BisHurt; i++) Run("wait 0.016");
+    }
+
+    [Fact]
+    public void Job05_Lose()
+    {
+        StartRun();
+        WaitForHit();
+        Assert.True(Player.BisDead);
+        Assert.DoesNotContain("(loop)", Host.Show("AudioManage"));
+        Run("wait 0.9");
+        Assert.False(Shown("Canvas/ui_battle/ui_fail"));
+        Assert.True(Mathf.Abs(Player.transform.position.x) > 10);
+        Run("wait 0.2");
+        Assert.Equal(31f, Camera.main.fieldOfView, 3);
+        Assert.True(Shown("Canvas/ui_battle/ui_fail"));
+    }
+
+    [Fact]
+    public void Job06_Shield()
+    {
+        StartRun();
+        Run("key D");
+        Assert.True(Shown("BattleScene/role_root/fx_shield_01(Clone)"));
+        WaitForHit();
+        var hit = Battle.nowBrick;
+        Run("wait 0.1");
+        Assert.False(Player.BisDead);
+        Assert.False(Battle.BisDefense);
+        Assert.False(Shown("BattleScene/role_root/fx_shield_01(Clone)"));
+        Assert.True(hit == null);
+        Run("wait 0.5");
+        Assert.Equal(1, Battle.nFloors);
+        Assert.Equal(Brick.BrickState.move, Battle.nowBrick.brickState);
+        Assert.Equal(0f, Battle.nowBrick.transform.position.y);
+    }
+
+    [Fact]
+    public void Job07_Dash()
+    {
+        PlayerPrefs.SetInt("num_2", 1);
+        StartRun();
+        Assert.Equal(0, PlayerPrefs.GetInt("num_2"));
+        Run("wait 3");
+        Assert.Equal(11, Battle.nFloors);
+        Assert.Equal(10f, Player.transform.position.y, 2);
+        Assert.Equal("10", Text("Canvas/ui_battle/score"));
+        Assert.Equal(19, PlayerPrefs.GetInt("coin"));
+        Assert.False(Player.BisDead);
+    }
+
+    [Fact]
+    public void Job08_FlyingItem()
+    {
+        StartRun();
+        Run("key E");
+        var item = Go("BattleScene").transform.GetChild(Go("BattleScene").transform.childCount - 1);
+        Assert.Equal("Item", item.gameObject.tag);
+        while (item.position.x < -2.5f) Run("wait 0.016");
+        Run("tap", "wait 0.6");
+        Assert.True(item == null);
+        Assert.True(Battle.BisDefense || Go("BattleScene/role_root/" + Player.name + "/fx_get_trail(Clone)") != null);
+    }
+
+    [Fact]
+    public void Job09_PauseAndResume()
+    {
+        StartRun();
+        Run("wait 1.6", "click Canvas/ui_battle/btn_pause");
+        float x = Battle.nowBrick.transform.position.x;
+        Run("wait 1");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(x, Battle.nowBrick.transform.position.x);
+        Assert.True(Shown("Canvas/ui_battle/btn_goon"));
+        Run("click Canvas/ui_battle/btn_goon", "wait 0.1");
+        Assert.NotEqual(x, Battle.nowBrick.transform.position.x);
+        Assert.False(Shown("Canvas/ui_battle/btn_goon"));
+    }
+
+    [Fact]
+    public void Job10_Restart()
+    {
+        StartRun();
+        JumpOnto();
+        WaitForHit();
+        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_restart");
+        Assert.Contains("ad shown: InterstitialAd", Log.ToString());
+        Assert.Equal(0, Go("BattleScene/list_brick").transform.childCount);
+        Assert.True(Shown("Canvas/ui_begin"));
+        Assert.Equal("Best: 1", Text("Canvas/ui_begin/best"));
+        Assert.Equal(0f, Player.transform.position.y);
+        Assert.Equal(4f, Camera.main.transform.position.y);
+    }
+
+    [Fact]
+    public void Job11_Share()
+    {
+        StartRun();
+        WaitForHit();
+        string shot = Path.Combine(Application.persistentDataPath, "screenshot.png");
+        File.Delete(shot);
+        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_share", "wait 0.5");
+        Assert.True(File.Exists(shot));
+        string device = Log.ToString().Split('\n').Single(l => l.StartsWith("device startActivity"));
+        Assert.Contains("setType image/*", device);
+        Assert.Contains("putExtra EXTRA_STREAM parse(file://" + shot + ")", device);
+        Assert.Contains("putExtra EXTRA_TEXT https://play.google.com/store/apps/details?id=com.example.brick", device);
+        Go("GameLogic").GetComponent<ShareNative>().ShareText("hello");
+        Assert.Contains("setType text/plain", Log.ToString().Split('\n').Last(l => l.StartsWith("device startActivity")));
+    }
+}
