@@ -186,4 +186,171 @@ public class JobTests : Play
         Go("GameLogic").GetComponent<ShareNative>().ShareText("hello");
         Assert.Contains("setType text/plain", Log.ToString().Split('\n').Last(l => l.StartsWith("device startActivity")));
     }
+
+    [Fact]
+    public void Job12_Store()
+    {
+        Run("wait 0.1", "click Canvas/ui_begin/btn_shop");
+        Assert.True(Shown("Canvas/ui_store"));
+        Assert.True(Shown(Row + "0_0") && !Shown(Row + "0_0/icon_bg/lock01") && !Shown(Row + "0_0/btn_buy02"));
+        Assert.True(Shown(Row + "1_1/icon_bg/lock01") && Shown(Row + "1_1/icon_bg/lock02"));
+        Assert.False(Shown(Row + "1_1/btn_buy01"));
+        Assert.Equal("5", Text(Row + "1_1/btn_buy01/Text"));
+        Assert.Equal("0/3", Text(Row + "1_1/btn_buy02/Text"));
+        Assert.Equal("role02", Go(Row + "1_1/icon").GetComponent<Image>().sprite.name);
+        Run("click Canvas/ui_store/Tab/1");
+        Assert.Equal("item_shield", Go(Row + "3_1/icon").GetComponent<Image>().sprite.name);
+        Assert.Equal("0", Text(Row + "2_0/icon/num"));
+        Run("click Canvas/ui_store/Tab/2");
+        Assert.True(Go("Canvas/ui_store/Tab/1").GetComponent<Toggle>().isOn);
+        Run("click Canvas/ui_store/btnback");
+        Assert.False(Shown("Canvas/ui_store"));
+    }
+
+    [Fact]
+    public void Job13_BuyWithCoins()
+    {
+        PlayerPrefs.SetInt("coin", 9);
+        Run("wait 0.1", "click Canvas/ui_begin/btn_shop", "click " + Row + "1_1/btn_buy01");
+        Assert.Equal(4, PlayerPrefs.GetInt("coin"));
+        Assert.Equal("0,1", PlayerPrefs.GetString("rolelist"));
+        Assert.Equal(1, PlayerPrefs.GetInt("roleid"));
+        Assert.Equal("role02", Player.name);
+        Assert.Equal("4", Text("Canvas/ui_store/gold/Text"));
+        Run("click Canvas/ui_store/Tab/1", "click " + Row + "2_0/btn_buy01");
+        Assert.Equal(1, PlayerPrefs.GetInt("num_2"));
+        Assert.Equal("1", Text(Row + "2_0/icon/num"));
+        Assert.False(Shown(Row + "2_0/btn_buy01"));
+    }
+
+    [Fact]
+    public void Job14_UnlockByRewardedAds()
+    {
+        Run("wait 0.1", "click Canvas/ui_begin/btn_shop", "click " + Row + "1_1/btn_buy02");
+        Assert.Equal("1/3", Text(Row + "1_1/btn_buy02/Text"));
+        Run("click " + Row + "1_1/btn_buy02", "click " + Row + "1_1/btn_buy02");
+        Assert.Equal("0,1", PlayerPrefs.GetString("rolelist"));
+        Assert.False(Shown(Row + "1_1/icon_bg/lock01"));
+        Assert.Equal(0, PlayerPrefs.GetInt("view_1"));
+    }
+
+    [Fact]
+    public void Job15_ChooseOwnedRole()
+    {
+        PlayerPrefs.SetString("rolelist", "0,1");
+        Run("wait 0.1", "click Canvas/ui_begin/btn_shop", "click " + Row + "1_1/icon", "wait 0.1");
+        Assert.Equal(1, PlayerPrefs.GetInt("roleid"));
+        Assert.Equal("role02", Player.name);
+        Assert.Null(Go("BattleScene/role_root/role01"));
+        Assert.True(Shown(Row + "1_1/icon/click") && !Shown(Row + "0_0/icon/click"));
+    }
+
+    [Fact]
+    public void Job17_Sound()
+    {
+        var audio = AudioManage.GetInstance();
+        audio.Play("music_win", true);
+        Assert.Contains("AudioManage/music_win (0.00, 0.00, 0.00) playing=music_win (loop)", Host.Show("AudioManage"));
+        audio.Stop("music_win");
+        Assert.DoesNotContain("playing=music_win", Host.Show("AudioManage"));
+        audio.Play("music_win");
+        audio.Play("music_win");
+        Assert.Equal(2, Host.Show("AudioManage").Split('\n').Count(l => l.StartsWith("AudioManage/music_win")));
+        Assert.Contains("playing=music_win\n", Host.Show("AudioManage"));
+    }
+
+    [Fact]
+    public void Job18_Ads()
+    {
+        Run("wait 0.1");
+        int over = 0, finished = 0;
+        Ads.OnAdsOver += (type, argType, amount) => over++;
+        Ads.OnAdsFinished += (type, argType, amount) => finished++;
+        Assert.True(Ads.ShowAds(Ads.AdsType.rewardVideo));
+        Assert.Equal(1, over);
+        Assert.Equal(1, finished);
+        Assert.True(Ads.ShowAds(Ads.AdsType.rewardVideo));
+        Ads.DestoryAds(Ads.AdsType.interstitial);
+        Assert.False(Ads.ShowAds(Ads.AdsType.interstitial));
+        Ads.RequestAds(Ads.AdsType.interstitial);
+        Assert.True(Ads.ShowAds(Ads.AdsType.interstitial));
+        Assert.Equal(3, finished);
+        Assert.Equal(2, over);
+    }
+
+    [Fact]
+    public void Job19_Data()
+    {
+        Run("wait 0.1");
+        var data = Data.GetInstance();
+        Assert.Equal(new[] { 0, 1, 2, 3 }, data.listStencil.Keys.OrderBy(k => k));
+        var dash = data.listStencil[2];
+        Assert.Equal((1, "item_dash", 3, 3), (dash.type, dash.pic, dash.coin, dash.view));
+        Assert.Equal("role02", data.listStencil[1].name);
+        Assert.Equal(2, data.DataAddPlayer("num_2", 2));
+        Assert.Equal(5, data.DataAddPlayer("num_2", 3));
+        Assert.Equal("", data.DataPlayerGetStr("nothing"));
+        Assert.Equal("0", data.DataPlayerGetStr("rolelist"));
+    }
+
+    [Fact]
+    public void Job20_Backdrop()
+    {
+        StartRun();
+        Run("wait 1.55", "key Q", "wait 1.4", "key Q", "wait 1.4", "key Q", "wait 1.4");
+        var bg = Go("BattleScene/bg").transform;
+        Assert.Equal(new[] { "1", "2", "0" }, new[] { 0, 1, 2 }.Select(i => bg.GetChild(i).name));
+        Assert.Equal(81f, Go("BattleScene/bg/0").transform.position.y);
+        WaitForHit();
+        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_restart");
+        Assert.Equal(new[] { "0", "1", "2" }, new[] { 0, 1, 2 }.Select(i => bg.GetChild(i).name));
+        Assert.Equal(new[] { 0f, 27f, 54f }, new[] { 0, 1, 2 }.Select(i => bg.GetChild(i).position.y));
+    }
+
+    [Fact]
+    public void Job21_DebugKeys()
+    {
+        Run("wait 0.1");
+        var eye = Go("BattleScene/role_root/role01/eye").GetComponent<Animation>();
+        Assert.False(eye.isPlaying);
+        Run("key A");
+        Assert.True(eye.isPlaying);
+        Run("key D");
+        Assert.True(Battle.BisDefense && Shown("BattleScene/role_root/fx_shield_01(Clone)"));
+        Run("key Q");
+        Assert.True(Shown("BattleScene/role_root/role01/fx_trail_01(Clone)"));
+        Run("key E");
+        Assert.Contains("BattleScene/item_", Host.Show("BattleScene"));
+    }
+
+    [Fact]
+    public void Job22_Benchmark03()
+    {
+        var output = new StringWriter();
+        new GameHost(output).LoadBenchmark(0, 12);
+        Assert.Equal(12, output.ToString().Split('\n').Count(l => l.EndsWith("text=\"@\"")));
+        Assert.Equal(96, PlayerLoop.Roots().Last().GetComponent<TMPro.TextMeshPro>().fontSize);
+        new GameHost(output).LoadBenchmark(1, 3);
+        var mesh = PlayerLoop.Roots().Last().GetComponent<TextMesh>();
+        Assert.Equal(3, PlayerLoop.Roots().Count(g => g.GetComponent<TextMesh>() != null));
+        Assert.Same(mesh.font.material, mesh.GetComponent<Renderer>().sharedMaterial);
+    }
+}
+
+public class LocalizationJob : Play
+{
+    public LocalizationJob() : base("zh_CN.UTF-8") { }
+
+    [Fact]
+    public void Job16_Localization()
+    {
+        Run("wait 0.1");
+        Assert.Equal("最高分: 0", Go("Canvas/ui_begin/best").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("点击跳跃", Go("hint").GetComponent<TextMesh>().text);
+        Run("lang Arabic");
+        Assert.Equal("\uFEB0\uFED4\uFED8\uFEE0\uFEDF \uFEAE\uFED8\uFEE7\uFE8D", Go("hint").GetComponent<TextMesh>().text);
+        Assert.Equal("btn_start_ar", Go("Canvas/ui_begin/btn_begin").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Run("lang English");
+        Assert.Equal("Tap to jump", Go("hint").GetComponent<TextMesh>().text);
+    }
 }
