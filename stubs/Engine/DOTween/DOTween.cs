@@ -25,8 +25,6 @@ namespace DG.Tweening
         internal abstract void Apply(float t);
     }
 
-    public abstract class Tweener : Tween { }
-
     public static class DOTween
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
@@ -60,7 +58,7 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         /// Also on a null tween.
-        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.active = false; }
+        public static void Kill(this Tween t) { if (t != null) t.active = false; }
     }
 
     public static class ShortcutExtensions
@@ -104,7 +102,7 @@ namespace DG.Tweening.Core
 {
     /// The one kind of tween that the stand-in runs: between two Vector3 values, on the axis that its
     /// options name.
-    public class TweenerCore : Tweener
+    public class TweenerCore : Tween
     {
         readonly Func<Vector3> getter;
         readonly Action<Vector3> setter;
