@@ -134,7 +134,7 @@ public class JobTests : Play
         Run("key E");
         var item = Go("BattleScene").transform.GetChild(Go("BattleScene").transform.childCount - 1);
         Assert.Equal("Item", item.gameObject.tag);
-        while (item.position.x < -2.5f) Run("wait 0.016");
+        for (int i = 0; i < 300 && item.position.x < -2.5f; i++) Run("wait 0.016");
         Run("tap", "wait 0.6");
         Assert.True(item == null);
         Assert.True(Battle.BisDefense || Go("BattleScene/role_root/" + Player.name + "/fx_get_trail(Clone)") != null);
