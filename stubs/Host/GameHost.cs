@@ -56,11 +56,6 @@ public class GameHost
         return go;
     }
 
-    void Prefab(string resourcePath, GameObject go)
-    {
-        Resources.AddPrefab(resourcePath, go);
-    }
-
     public void LoadGame()
     {
         PlayerLoop.BeginLoad();
@@ -68,7 +63,7 @@ public class GameHost
         terrace.tag = "Terrace";
         terrace.GetComponent<BoxCollider>().size = new Vector3(4, 3, 4);
         terrace.GetComponent<BoxCollider>().center = new Vector3(0, -3, 0);
-        Prefab("Model/terrace/terrace01", terrace);
+        Resources.AddPrefab("Model/terrace/terrace01", terrace);
 
         var data = Data.GetInstance();
         data.LoadXml();
@@ -78,7 +73,7 @@ public class GameHost
             go.GetComponent<Rigidbody>().useGravity = false;
             go.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             Make(role.name + "/eye", typeof(Animation));
-            Prefab("Model/role/" + role.name, go);
+            Resources.AddPrefab("Model/role/" + role.name, go);
         }
 
         var brick = Make("brick01", typeof(Brick), typeof(BoxCollider));
@@ -86,11 +81,11 @@ public class GameHost
         brick.GetComponent<BoxCollider>().size = new Vector3(2, 1, 2);
         brick.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
         Make("brick01/pic_perfect").SetActive(false);
-        Prefab("Model/brick/brick01", brick);
+        Resources.AddPrefab("Model/brick/brick01", brick);
 
         Make("fx_coin/num_coin", typeof(TextMesh));
         foreach (var fx in new[] { "fx_coin", "fx_jump_01", "fx_jump_02", "fx_shield_01", "fx_trail_01", "fx_get_shield", "fx_get_trail", "fx_line_01" })
-            Prefab("Effects/" + fx, Make(fx));
+            Resources.AddPrefab("Effects/" + fx, Make(fx));
 
         var camera = Make("MainCamera", typeof(Camera));
         camera.tag = "MainCamera";
