@@ -7,8 +7,6 @@ using Xunit;
 /// One short test a job of shared/JOBS.md, through the host.
 public class JobTests : Play
 {
-    const string Row = "Canvas/ui_store/ScrollView/Content/";
-
     [Fact]
     public void Job01_LogoSplash()
     {

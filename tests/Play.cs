@@ -10,6 +10,7 @@ using Xunit;
 /// (logs, the device's intents, ads) is kept in Log.
 public abstract class Play : IDisposable
 {
+    protected const string Row = "Canvas/ui_store/ScrollView/Content/";
     readonly TextWriter console = Console.Out;
     protected readonly StringWriter Log = new StringWriter();
     protected readonly GameHost Host;

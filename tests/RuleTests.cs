@@ -5,8 +5,6 @@ using Xunit;
 /// The rules that the jobs rest on: scoring, the best line, the store's unlocks, localization.
 public class RuleTests : Play
 {
-    const string Row = "Canvas/ui_store/ScrollView/Content/";
-
     Transform Brick(int floor) { return Go("BattleScene/list_brick").transform.GetChild(floor - 1); }
 
     [Fact]

@@ -56,13 +56,14 @@ namespace UnityEngine
             }
 
             var boxes = PlayerLoop.Components<BoxCollider>();
+            var bodies = boxes.ToDictionary(box => box, Body);
             var now = new HashSet<(BoxCollider, BoxCollider)>();
             var enters = new List<(BoxCollider, BoxCollider, Vector3)>();
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
                 {
                     BoxCollider a = boxes[i], b = boxes[j];
-                    if (a.gameObject == b.gameObject || (Body(a) == null && Body(b) == null)) continue;
+                    if (a.gameObject == b.gameObject || (bodies[a] == null && bodies[b] == null)) continue;
                     Vector3 ca = Center(a), cb = Center(b), ha = Half(a), hb = Half(b);
                     var overlap = new float[3];
                     int axis = 0;
@@ -73,8 +74,8 @@ namespace UnityEngine
                     }
                     if (overlap.Min() < -1e-4f) continue;
                     var normal = new Vector3(axis == 0 ? 1 : 0, axis == 1 ? 1 : 0, axis == 2 ? 1 : 0) * Mathf.Sign(ca[axis] - cb[axis]);
-                    Stand(a, normal, overlap[axis]);
-                    Stand(b, -normal, overlap[axis]);
+                    Stand(a, bodies[a], normal, overlap[axis]);
+                    Stand(b, bodies[b], -normal, overlap[axis]);
                     now.Add((a, b));
                     if (!touching.Contains((a, b))) enters.Add((a, b, normal));
                 }
@@ -87,9 +88,8 @@ namespace UnityEngine
         }
 
         /// A body resting on the other box is set on its top, its fall stopped.
-        static void Stand(BoxCollider box, Vector3 normal, float depth)
+        static void Stand(BoxCollider box, Rigidbody rb, Vector3 normal, float depth)
         {
-            var rb = Body(box);
             if (rb == null || normal.y <= 0) return;
             box.transform.position = box.transform.position + Vector3.up * depth;
             if (rb.velocity.y < 0) rb.velocity.y = 0;
