@@ -37,6 +37,18 @@ public class RuleTests : Play
     }
 
     [Fact]
+    public void Restart_AfterADash_TheDestroyedTowerNoLongerHitsTheNewPlayer()
+    {
+        StartRun();
+        Run("wait 1.6", "key Q", "wait 6", "click Canvas/ui_battle/ui_fail/btn_restart", "wait 1.5");
+        Assert.Equal("(0.00, 0.00, 0.00)", Player.transform.position.ToString());
+        Assert.Single(Log.ToString().Split('\n'), l => l == "___GameOver___");
+        Run("click Canvas/ui_begin/btn_begin");
+        JumpOnto();
+        Assert.Equal("1", Text("Canvas/ui_battle/score"));
+    }
+
+    [Fact]
     public void Store_AFullViewCountAddsAnItem_AndStartsTheCountAgain()
     {
         Run("wait 0.1", "click Canvas/ui_begin/btn_shop", "click Canvas/ui_store/Tab/1");

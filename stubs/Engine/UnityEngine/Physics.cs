@@ -47,7 +47,7 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            foreach (var rb in PlayerLoop.Components<Rigidbody>().Where(r => !r.isKinematic))
+            foreach (var rb in PlayerLoop.Components<Rigidbody>().Where(r => !r.isKinematic && !Doomed(r)))
             {
                 if (rb.useGravity) rb.velocity.y -= 9.81f * dt;
                 Vector3 v = rb.velocity;
@@ -55,7 +55,7 @@ namespace UnityEngine
                 rb.transform.position = rb.transform.position + v * dt;
             }
 
-            var boxes = PlayerLoop.Components<BoxCollider>();
+            var boxes = PlayerLoop.Components<BoxCollider>().Where(box => !Doomed(box)).ToList();
             var bodies = boxes.ToDictionary(box => box, Body);
             var now = new HashSet<(BoxCollider, BoxCollider)>();
             var enters = new List<(BoxCollider, BoxCollider, Vector3)>();
@@ -85,6 +85,15 @@ namespace UnityEngine
                 Enter(a, b, normal);
                 Enter(b, a, -normal);
             }
+        }
+
+        /// Passed to Destroy, itself or an object above it: gone from physics before the end of the frame.
+        static bool Doomed(Component c)
+        {
+            if (PlayerLoop.toDestroy.Contains(c)) return true;
+            for (var t = c.transform; t != null; t = t.parent)
+                if (PlayerLoop.toDestroy.Contains(t.gameObject)) return true;
+            return false;
         }
 
         /// A body resting on the other box is set on its top, its fall stopped.
