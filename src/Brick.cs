@@ -63,8 +63,8 @@ public class Brick : MonoBehaviour
         else if (brickState == BrickState.move)
         {
             player.Die(dir);
-            // The shield took the hit, and Die drops the same floor again.
-            if (player.BisHurt)
+            // The player lives only when the shield took this hit, and Die drops the same floor again.
+            if (!player.BisDead)
             {
                 Destroy(gameObject);
             }

@@ -49,6 +49,16 @@ public class RuleTests : Play
     }
 
     [Fact]
+    public void Shield_ASpentShieldLeavesTheBrickThatKnocksThePlayerOff()
+    {
+        StartRun();
+        Run("wait 0.5", "key D", "wait 5.5");
+        Assert.True(Player.BisDead);
+        Assert.Equal(1, Go("BattleScene/list_brick").transform.childCount);
+        Assert.True(Battle.nowBrick);
+    }
+
+    [Fact]
     public void Store_AFullViewCountAddsAnItem_AndStartsTheCountAgain()
     {
         Run("wait 0.1", "click Canvas/ui_begin/btn_shop", "click Canvas/ui_store/Tab/1");
