@@ -1,6 +1,7 @@
 // Unity stand-in: the value types and static helpers that src/ calls (Vector3, Color, Color32, Rect,
 // Mathf, Random, Time, Input, Screen, Debug, the yield instructions).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -23,7 +24,8 @@ namespace UnityEngine
         public static Vector3 operator *(float d, Vector3 a) { return a * d; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-        public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z); }
+        /// As Unity prints it, whatever the system language.
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
     }
 
     public struct Color
