@@ -167,18 +167,41 @@ public class GameHost
         var words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         string arg = words.Length > 1 ? words[1].Trim() : null;
+        bool read = true;
+        float seconds;
+        KeyCode key;
+        Localization.LanguageType language;
         switch (words[0])
         {
-            case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+            case "wait":
+                read = float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
+                if (read) Wait(seconds);
+                break;
             case "tap": PlayerLoop.RunFrame(tap: true); break;
-            case "click": Click(arg); break;
-            case "key": PlayerLoop.RunFrame(key: (KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
-            case "lang": Localization.Instance.Language = (Localization.LanguageType)Enum.Parse(typeof(Localization.LanguageType), arg, true); break;
+            case "click":
+                read = arg != null;
+                if (read) Click(arg);
+                break;
+            case "key":
+                read = TryName(arg, out key);
+                if (read) PlayerLoop.RunFrame(key: key);
+                break;
+            case "lang":
+                read = TryName(arg, out language);
+                if (read) Localization.Instance.Language = language;
+                break;
             case "show": output.Write(Show(arg)); break;
             case "quit": return false;
             default: output.WriteLine("unknown command: " + line); break;
         }
+        if (!read) output.WriteLine("cannot read: " + line);
         return true;
+    }
+
+    /// One of the enum's names, in any case; numbers are not read.
+    static bool TryName<T>(string arg, out T value) where T : struct
+    {
+        return Enum.TryParse(arg, true, out value) && Enum.GetNames(typeof(T)).Contains(arg, StringComparer.OrdinalIgnoreCase);
     }
 
     /// Presses the Button or Toggle at the path for one frame, when it is active and enabled.

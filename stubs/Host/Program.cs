@@ -9,7 +9,10 @@ public static class Program
         var host = new GameHost();
         if (args.Length > 0 && args[0] == "benchmark03")
         {
-            host.LoadBenchmark(args.Length > 1 ? int.Parse(args[1]) : 0, args.Length > 2 ? int.Parse(args[2]) : 12);
+            int spawnType = 0, numberOfNPC = 12;
+            if (args.Length > 1 && !int.TryParse(args[1], out spawnType)) Console.WriteLine("cannot read SpawnType: " + args[1]);
+            else if (args.Length > 2 && !int.TryParse(args[2], out numberOfNPC)) Console.WriteLine("cannot read NumberOfNPC: " + args[2]);
+            else host.LoadBenchmark(spawnType, numberOfNPC);
             return;
         }
         host.LoadGame();
