@@ -72,11 +72,6 @@ public class JobTests : Play
         Assert.Equal("+2", Player.transform.Find("fx_coin(Clone)/num_coin").GetComponent<TextMesh>().text);
     }
 
-    void WaitForHit()
-    {
-        for (int i = 0; i < 400 && !Player.BisDead && !Player.BisHurt; i++) Run("wait 0.016");
-    }
-
     [Fact]
     public void Job05_Lose()
     {
@@ -350,5 +345,29 @@ public class LocalizationJob : Play
         Assert.Equal("btn_start_ar", Go("Canvas/ui_begin/btn_begin").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Run("lang English");
         Assert.Equal("Tap to jump", Go("hint").GetComponent<TextMesh>().text);
+    }
+}
+
+public class AndroidPhoneJobs : Play
+{
+    public AndroidPhoneJobs() : base(device: "Android OS 10 / API-29") { }
+
+    [Fact]
+    public void Job04And11_TheTouchJumps_AndTheShareSendsTheImageFromTheGallery()
+    {
+        StartRun();
+        JumpOnto();
+        Assert.Equal("1", Text("Canvas/ui_battle/score"));
+        WaitForHit();
+        string shot = Path.Combine(Application.persistentDataPath, "shareAndroid001.png");
+        File.Delete(shot);
+        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_share", "wait 0.5");
+        Assert.True(File.Exists(shot));
+        string device = Log.ToString().Split('\n').Single(l => l.StartsWith("device startActivity"));
+        Assert.Contains("setAction android.intent.action.SEND; setType image/*", device);
+        var stream = System.Text.RegularExpressions.Regex.Match(device, @"putExtra android.intent.extra.STREAM parse\(content://media/external/images/media/(\d+)\)");
+        Assert.True(stream.Success);
+        Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "gallery", stream.Groups[1].Value + ".png")));
+        Assert.Contains("putExtra android.intent.extra.TEXT https://play.google.com/store/apps/details?id=com.example.brick", device);
     }
 }

@@ -15,9 +15,10 @@ public abstract class Play : IDisposable
     protected readonly StringWriter Log = new StringWriter();
     protected readonly GameHost Host;
 
-    protected Play(string lang = "en_US.UTF-8")
+    protected Play(string lang = "en_US.UTF-8", string device = null)
     {
         Environment.SetEnvironmentVariable("LANG", lang);
+        Environment.SetEnvironmentVariable("DEVICE_OS", device);
         Console.SetOut(Log);
         Host = new GameHost(Log);
         UnityEngine.Random.InitState(7);
@@ -38,6 +39,11 @@ public abstract class Play : IDisposable
     protected Player Player { get { return Battle.player; } }
 
     protected void StartRun() { Run("wait 0.5", "click Canvas/ui_begin/btn_begin"); }
+
+    protected void WaitForHit()
+    {
+        for (int i = 0; i < 400 && !Player.BisDead && !Player.BisHurt; i++) Run("wait 0.016");
+    }
 
     /// Waits for the sliding brick, taps when it is lead seconds from touching the player, and waits
     /// for the landing (lead 0.45: on the moving brick; 0.3: once it has stopped at the centre).

@@ -15,7 +15,11 @@ namespace UnityEngine
     {
         /// Set by the host.
         public static string identifier = "";
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        /// Android when DEVICE_OS names an Android phone.
+        public static RuntimePlatform platform
+        {
+            get { return (Environment.GetEnvironmentVariable("DEVICE_OS") ?? "").StartsWith("Android") ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer; }
+        }
         public static bool isEditor { get { return false; } }
 
         /// From LANG: ar is Arabic, zh Chinese, anything else English.
@@ -36,7 +40,8 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        /// DEVICE_OS when set, such as "Android OS 10 / API-29", else this machine's own.
+        public static string operatingSystem { get { return Environment.GetEnvironmentVariable("DEVICE_OS") ?? RuntimeInformation.OSDescription; } }
     }
 
     /// In memory for the run; a missing key reads 0 or "".
@@ -152,11 +157,25 @@ namespace UnityEngine
             return v is FieldType ? (FieldType)v : default(FieldType);
         }
 
-        /// createChooser, parse and the like return an object that wraps their arguments.
+        /// createChooser, parse, decodeByteArray and the like return an object that wraps their
+        /// arguments; Base64.decode and MediaStore's insertImage answer as the device would.
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            object v = new AndroidJavaObject(methodName, args);
+            object v;
+            if (className == "android.util.Base64" && methodName == "decode") v = Convert.FromBase64String((string)args[0]);
+            else if (className == "android.provider.MediaStore$Images$Media" && methodName == "insertImage") v = InsertImage((AndroidJavaObject)args[1]);
+            else v = new AndroidJavaObject(methodName, args);
             return v is ReturnType ? (ReturnType)v : default(ReturnType);
+        }
+
+        /// Keeps the bitmap's bytes (decodeByteArray's first argument) in a gallery folder under
+        /// persistentDataPath and returns a content:// URI for it.
+        static string InsertImage(AndroidJavaObject bitmap)
+        {
+            string gallery = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "gallery")).FullName;
+            int id = Directory.GetFiles(gallery).Length + 1;
+            File.WriteAllBytes(Path.Combine(gallery, id + ".png"), (byte[])bitmap.wrapped[0]);
+            return "content://media/external/images/media/" + id;
         }
 
         public override string ToString()
