@@ -167,12 +167,7 @@ public class JobTests : Play
     public void Job11_Share()
     {
         StartRun();
-        WaitForHit();
-        string shot = Path.Combine(Application.persistentDataPath, "screenshot.png");
-        File.Delete(shot);
-        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_share", "wait 0.5");
-        Assert.True(File.Exists(shot));
-        string device = Log.ToString().Split('\n').Single(l => l.StartsWith("device startActivity"));
+        var (shot, device) = ShareAfterAFall("screenshot.png");
         Assert.Contains("setType image/*", device);
         Assert.Contains("putExtra EXTRA_STREAM parse(file://" + shot + ")", device);
         Assert.Contains("putExtra EXTRA_TEXT https://play.google.com/store/apps/details?id=com.example.brick", device);
@@ -358,12 +353,7 @@ public class AndroidPhoneJobs : Play
         StartRun();
         JumpOnto();
         Assert.Equal("1", Text("Canvas/ui_battle/score"));
-        WaitForHit();
-        string shot = Path.Combine(Application.persistentDataPath, "shareAndroid001.png");
-        File.Delete(shot);
-        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_share", "wait 0.5");
-        Assert.True(File.Exists(shot));
-        string device = Log.ToString().Split('\n').Single(l => l.StartsWith("device startActivity"));
+        var (shot, device) = ShareAfterAFall("shareAndroid001.png");
         Assert.Contains("setAction android.intent.action.SEND; setType image/*", device);
         var stream = System.Text.RegularExpressions.Regex.Match(device, @"putExtra android.intent.extra.STREAM parse\(content://media/external/images/media/(\d+)\)");
         Assert.True(stream.Success);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,6 +44,18 @@ public abstract class Play : IDisposable
     protected void WaitForHit()
     {
         for (int i = 0; i < 400 && !Player.BisDead && !Player.BisHurt; i++) Run("wait 0.016");
+    }
+
+    /// Waits for the fall and presses share on the fail panel; the screenshot file must be written
+    /// anew. Gives its path and the one intent that the device received.
+    protected (string, string) ShareAfterAFall(string file)
+    {
+        WaitForHit();
+        string shot = Path.Combine(Application.persistentDataPath, file);
+        File.Delete(shot);
+        Run("wait 1.2", "click Canvas/ui_battle/ui_fail/btn_share", "wait 0.5");
+        Assert.True(File.Exists(shot));
+        return (shot, Log.ToString().Split('\n').Single(l => l.StartsWith("device startActivity")));
     }
 
     /// Waits for the sliding brick, taps when it is lead seconds from touching the player, and waits
