@@ -18,7 +18,7 @@ namespace UnityEngine
         /// Android when DEVICE_OS names an Android phone.
         public static RuntimePlatform platform
         {
-            get { return (Environment.GetEnvironmentVariable("DEVICE_OS") ?? "").StartsWith("Android") ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer; }
+            get { return SystemInfo.operatingSystem.StartsWith("Android") ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer; }
         }
         public static bool isEditor { get { return false; } }
 
