@@ -124,7 +124,7 @@ public class ShareNative : MonoBehaviour
         
         for (int i = 0; i < cutObjects.Count; i++)
         {
-            if (cutObjects != null)
+            if (cutObjects[i] != null)
             {
                 var ca = cutObjects[i].GetComponent<CanvasGroup>();
                 if (ca)
@@ -143,7 +143,7 @@ public class ShareNative : MonoBehaviour
 
         for (int i = 0; i < cutObjects.Count; i++)
         {
-            if (cutObjects != null)
+            if (cutObjects[i] != null)
             {
                 var ca = cutObjects[i].GetComponent<CanvasGroup>();
                 if (ca)
@@ -192,7 +192,7 @@ public class ShareNative : MonoBehaviour
 
         for (int i = 0; i < cutObjects.Count; i++)
         {
-            if (cutObjects != null)
+            if (cutObjects[i] != null)
             {
                 var ca = cutObjects[i].GetComponent<CanvasGroup>();
                 if (ca)
@@ -215,7 +215,7 @@ public class ShareNative : MonoBehaviour
 
         for (int i = 0; i < cutObjects.Count; i++)
         {
-            if (cutObjects != null)
+            if (cutObjects[i] != null)
             {
                 var ca = cutObjects[i].GetComponent<CanvasGroup>();
                 if (ca)

@@ -166,6 +166,7 @@ public class JobTests : Play
     [Fact]
     public void Job11_Share()
     {
+        Go("GameLogic").GetComponent<ShareNative>().cutObjects.Add(null);
         StartRun();
         var (shot, device) = ShareAfterAFall("screenshot.png");
         Assert.Contains("setType image/*", device);
