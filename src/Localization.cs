@@ -186,10 +186,13 @@ public class Localization
 		}
 	}
 
-    public void UnRegister(string LanId)
+    public void UnRegister(string LanId, LocalizedText localtext)
     { 
-        // Removes every component registered under this id, not just the caller.
-        registerMap.Remove(LanId);
+        // Removes just the caller; other components registered under this id stay.
+        if(registerMap.ContainsKey(LanId))
+        {
+            registerMap[LanId].Remove(localtext);
+        }
     }
 
 	public string GetText(string LanId)

@@ -14,7 +14,7 @@ public class LocalizedText : MonoBehaviour
     //Deregister 
     void OnDestroy()
     {
-        // Drops every component sharing this id.
-        Localization.Instance.UnRegister(languageId);
+        // Drops this component only; others sharing the id stay registered.
+        Localization.Instance.UnRegister(languageId, this);
     }
 }

@@ -336,7 +336,8 @@ public class LocalizationJob : Play
         Run("wait 0.1");
         Assert.Equal("最高分: 0", Go("Canvas/ui_begin/best").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("点击跳跃", Go("hint").GetComponent<TextMesh>().text);
-        Run("lang Arabic");
+        Object.Destroy(Object.Instantiate(Go("hint")));
+        Run("wait 0.1", "lang Arabic");
         Assert.Equal("\uFEB0\uFED4\uFED8\uFEE0\uFEDF \uFEAE\uFED8\uFEE7\uFE8D", Go("hint").GetComponent<TextMesh>().text);
         Assert.Equal("btn_start_ar", Go("Canvas/ui_begin/btn_begin").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Run("lang English");
