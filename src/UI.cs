@@ -301,9 +301,9 @@ public class UI : MonoBehaviour {
 
         Transform grid = uiStore.Find("ScrollView/Content");
 
-        // Adds one row, cloned from child 0, when there are more entries than rows. The grid must
+        // Adds rows, cloned from child 0, until there are as many rows as entries. The grid must
         // keep at least one child.
-        if (stencils.Count > grid.childCount)
+        while (stencils.Count > grid.childCount)
         {
             //克隆 item
             Transform first = grid.GetChild(0);

@@ -179,6 +179,7 @@ public class JobTests : Play
     [Fact]
     public void Job12_Store()
     {
+        for (int id = 4; id < 6; id++) Data.GetInstance().listStencil[id] = new Stencil { id = id, type = 1, pic = "item_dash", view = 3 };
         Run("wait 0.1", "click Canvas/ui_begin/btn_shop");
         Assert.True(Shown("Canvas/ui_store"));
         Assert.True(Shown(Row + "0_0") && !Shown(Row + "0_0/icon_bg/lock01") && !Shown(Row + "0_0/btn_buy02"));
@@ -190,6 +191,7 @@ public class JobTests : Play
         Run("click Canvas/ui_store/Tab/1");
         Assert.Equal("item_shield", Go(Row + "3_1/icon").GetComponent<Image>().sprite.name);
         Assert.Equal("0", Text(Row + "2_0/icon/num"));
+        Assert.Equal("0/3", Text(Row + "5_3/btn_buy02/Text"));
         Run("click Canvas/ui_store/Tab/2");
         Assert.True(Go("Canvas/ui_store/Tab/1").GetComponent<Toggle>().isOn);
         Run("click Canvas/ui_store/btnback");
