@@ -88,8 +88,9 @@ public class AudioManage : MonoBehaviour
         if(audioList.ContainsKey(str))
         {
             audioList[str].Stop();
-            // After removal, the next Play of this name loads the clip again and builds a fresh
-            // GameObject.
+            // Its GameObject goes with it; the next Play of this name loads the clip again and
+            // builds a fresh GameObject.
+            Destroy(audioList[str].gameObject);
             audioList.Remove(str);
         }
     }

@@ -248,6 +248,8 @@ public class JobTests : Play
         audio.Play("music_win");
         Assert.Equal(2, Host.Show("AudioManage").Split('\n').Count(l => l.StartsWith("AudioManage/music_win")));
         Assert.Contains("playing=music_win\n", Host.Show("AudioManage"));
+        Run("wait 0.1");
+        Assert.Single(Host.Show("AudioManage").Split('\n'), l => l.StartsWith("AudioManage/music_win"));
     }
 
     [Fact]
