@@ -78,6 +78,8 @@ public class LocalizedTextUI : LocalizedText
 
     void OnEnable()
     {
+        // Re-reads on enable, since a language switch skips inactive components.
+        SetText(Localization.Instance.GetText(languageId));
     }
 
     public override void SetText(string str)

@@ -346,6 +346,10 @@ public class LocalizationJob : Play
         Assert.Equal("btn_start_ar", Go("Canvas/ui_begin/btn_begin").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Run("lang English");
         Assert.Equal("Tap to jump", Go("hint").GetComponent<TextMesh>().text);
+        StartRun();
+        WaitForHit();
+        Run("wait 1.2");
+        Assert.Equal("btn_restart_en", Go("Canvas/ui_battle/ui_fail/btn_restart").GetComponent<UnityEngine.UI.Image>().sprite.name);
     }
 }
 
