@@ -35,7 +35,8 @@ public class LocalizedTextUI : LocalizedText
         Sprite img = Resources.Load<Sprite>(str);
 
         //langaugeId带有AR为阿拉伯语
-        languageId = languageId.Replace("en", "ar");
+        if(languageId.EndsWith("en"))
+            languageId = languageId.Substring(0, languageId.Length - 2) + "ar";
         str = Localization.Instance.GetText(languageId);
         Sprite img2 = Resources.Load<Sprite>(str);
         
