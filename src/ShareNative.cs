@@ -52,6 +52,11 @@ public class ShareNative : MonoBehaviour
 
     public void ShareScreenshot(string text = null)
     {
+        // A share already in progress causes the call to be dropped, text and all.
+        if (this.isProcessing == true)
+        {
+            return;
+        }
         if (text != null && text.Trim().Length > 0)
         {
             this.sharetext = text;
@@ -61,12 +66,6 @@ public class ShareNative : MonoBehaviour
             this.sharetext = ShareNative.default_sharetext;
         }
 
-        // A share already in progress causes the call to be dropped, but sharetext has already
-        // been replaced by then.
-        if (this.isProcessing == true)
-        {
-            return;
-        }
         if (this.aos_api < 24)
         {
             StartCoroutine(TakeScreenshotAndroid1());
