@@ -250,6 +250,8 @@ public class ShareNative : MonoBehaviour
             // insertImage adds the image to the device gallery and returns a content URI string,
             // which is then parsed into the Uri to share.
             string path = stories.CallStatic<string>("insertImage", contentResolver, bitmap, picture.name, string.Empty);
+            Destroy(picture);
+            www.Dispose();
             AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
             AndroidJavaObject uri = uriClass.CallStatic<AndroidJavaObject>("parse", path);
 

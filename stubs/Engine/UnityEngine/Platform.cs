@@ -105,7 +105,7 @@ namespace UnityEngine
         public static void UnloadAsset(Object assetToUnload) { }
     }
 
-    /// Reads a file:// URL.
+    /// Reads a file:// URL; Dispose has nothing to free.
     public class WWW
     {
         public bool isDone { get { return true; } }
@@ -116,6 +116,7 @@ namespace UnityEngine
             File.ReadAllBytes(file);
             texture = new Texture2D(Screen.width, Screen.height) { name = Path.GetFileNameWithoutExtension(file) };
         }
+        public void Dispose() { }
     }
 
     public static class ScreenCapture
