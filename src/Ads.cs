@@ -73,10 +73,16 @@ public class Ads
     {            
 		switch (type) {            
 		case Ads.AdsType.banner:
-			Ads.Instance.bannerView.Destroy ();
+			if (Ads.Instance.bannerView != null) {
+				Ads.Instance.bannerView.Destroy ();
+				Ads.Instance.bannerView = null;
+			}
 			break;        
 		case Ads.AdsType.interstitial:
-			Ads.Instance.interstitial.Destroy ();      
+			if (Ads.Instance.interstitial != null) {
+				Ads.Instance.interstitial.Destroy ();
+				Ads.Instance.interstitial = null;
+			}
 			break;    
 		case Ads.AdsType.rewardVideo: 
 			break;            
@@ -200,7 +206,7 @@ public class Ads
 	/// 显示插屏    
 	private bool ShowInterstitial()        
     {            
-		if (interstitial.IsLoaded()) {          
+		if (interstitial != null && interstitial.IsLoaded()) {          
 			interstitial.Show();          
 			return true;
 		}
