@@ -41,10 +41,10 @@ public class AudioManage : MonoBehaviour
         }
         else
         {
-            // Clips load from Resources/Audio. The cache key is clip.name, so a name with a
-            // subfolder never matches the key and creates a new source every call.
+            // Clips load from Resources/Audio. The source is kept under str, so a name with a
+            // subfolder finds it again.
             AudioClip clip = (AudioClip)Resources.Load("Audio/" + str,typeof(AudioClip));
-            PlayAudioClip(clip, isLoop);
+            PlayAudioClip(clip, isLoop, str);
         }
     }
 	/// <summary>
@@ -53,10 +53,18 @@ public class AudioManage : MonoBehaviour
 	
 	/// @clip 语音类型
 	/// @isLoop 是否循环
-    public void PlayAudioClip(AudioClip clip,bool isLoop)
+	/// @key the name it is stored under; clip.name when null
+    public void PlayAudioClip(AudioClip clip,bool isLoop, string key = null)
     {
         if(clip == null)
         {
+            return;
+        }
+        key = key ?? clip.name;
+        // A name already stored replays its source, so each name keeps one source.
+        if(audioList.ContainsKey(key))
+        {
+            audioList[key].Play();
             return;
         }
         GameObject go = new GameObject(clip.name);
@@ -72,12 +80,7 @@ public class AudioManage : MonoBehaviour
         {
             tempAuClip.loop = true;
         }
-        // A second source with the same clip name plays but is not stored, so Stop cannot reach
-        // it.
-        if(audioList.ContainsKey(clip.name) == false)
-        {
-            audioList[clip.name] = tempAuClip;
-        }
+        audioList[key] = tempAuClip;
     }
 
 	/// 停止某个声音的组件
